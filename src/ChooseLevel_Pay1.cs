@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class ChooseLevel_Pay1 : MonoBehaviour {
+	public LevelScrollViewWrapper mLevelChooser;
+	
+	public Texture mBackgroundTexture;
+	public float mBackGroundHeight;
+	public float mBackGroundWidth;	
+	
+	public static LevelList mLevelList;
+	
+}
