@@ -102,6 +102,17 @@ public class StartScreen : MonoBehaviour {
 
 			float logoScale = 10;
 		}
+		if (mDevMessageFade > 0) {
+			Rect messageRect = new Rect(0, 0, MainScript.GUIWidth(), MainScript.GUIHeight());
+			GUI.color = new Color(1, 1, 1, mDevMessageFade);
+			if (mPlayIt) {
+				GUI.DrawTexture(messageRect, MainScript.GetTexture("devmessage"));
+			} else if (GUI.Button(messageRect, MainScript.GetTexture("devmessage"), mgs)) {
+				mPlayIt = true;
+				DataStore.SetCurrentDevMessageSeen();
+				MainScript.SetPage("/start", true, false);
+			}
+		}
 		MainScript.ResetGUIMatrix();
 	}
 }

@@ -83,8 +83,6 @@ public class MainScript : MonoBehaviour
 	//******************************
 	void Awake()  
 	{
-		GUICreator.Init();
-		
 		//* Fonts
 		GetFont15(); GetFont20(); GetFont25();
 		
@@ -670,7 +668,7 @@ public class MainScript : MonoBehaviour
 	
 	static Stack<PageSetting> mPageAdSettingStack = new Stack<PageSetting>();
 	
-	public static void SetPage(string page, bool allowads, bool dontremovead)
+	public static void SetPage(string page, bool allowads = true, bool dontremovead = false)
 	{
 		PageSetting setting = new PageSetting(page, allowads, dontremovead);
 		mPageAdSettingStack.Clear();
@@ -685,7 +683,7 @@ public class MainScript : MonoBehaviour
 		print("Adpage:"+page);
 	}
 	
-	public static void PushAdPage(string page, bool allowads, bool dontremovead)
+	public static void PushAdPage(string page, bool allowads = false, bool dontremovead = false)
 	{
 		string basePage;
 		if (mPageAdSettingStack.Count == 0)

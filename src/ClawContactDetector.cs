@@ -1,0 +1,47 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+/* The trigger under the hook. It only looks for blocks below the hook, the ones the claw can grab when it closes.
+ */
+public class ClawContactDetector : MonoBehaviour {
+	public	HashSet<BlockScript> 	mAllContacts = new HashSet<BlockScript>();
+
+	static BlockScript GetBlock(Collider ci) {
+		BlockScript bi 				= ci.gameObject.GetComponent<BlockScript>();
+		if (bi == null && ci.transform.parent != null) {
+			bi 						= ci.transform.parent.GetComponent<BlockScript>();
+		}
+		return bi;
+	}
+
+	void OnTriggerEnter(Collider ci) {
+		BlockScript bi 				= GetBlock(ci);
+		if (bi != null) {
+			mAllContacts.Add(bi);
+		}
+	}
+
+	void OnTriggerExit(Collider ci) {
+		BlockScript bi 				= GetBlock(ci);
+		if (bi != null) {
+			mAllContacts.Remove(bi);
+		}
+	}
+
+	// The nearest block that can be grabbed.
+	public BlockScript GetBestContact() {
+		BlockScript best 			= null;
+		float bestDistance 			= float.MaxValue;
+		foreach (BlockScript bs in mAllContacts) {
+			if (bs == null || bs.rigidbody == null || bs.mCanNotGrab) {
+				continue;
+			}
+			float distance 			= Vector3.Distance(bs.transform.position, transform.position);
+			if (distance < bestDistance) {
+				best 				= bs;
+				bestDistance 		= distance;
+			}
+		}
+		return best;
+	}
+}
