@@ -36,7 +36,8 @@ public class BlockScript : MonoBehaviour {
 		}
 	}
 
-	static BlockScript GetBlock(Collider ci) {
+	// the block of a collider: on its object, or on its parent
+	public static BlockScript GetBlock(Collider ci) {
 		BlockScript bi 			= ci.gameObject.GetComponent<BlockScript>();
 		if (bi == null && ci.transform.parent != null) {
 			bi 					= ci.transform.parent.GetComponent<BlockScript>();

@@ -6,23 +6,15 @@ using System.Collections.Generic;
 public class ClawContactDetector : MonoBehaviour {
 	public	HashSet<BlockScript> 	mAllContacts = new HashSet<BlockScript>();
 
-	static BlockScript GetBlock(Collider ci) {
-		BlockScript bi 				= ci.gameObject.GetComponent<BlockScript>();
-		if (bi == null && ci.transform.parent != null) {
-			bi 						= ci.transform.parent.GetComponent<BlockScript>();
-		}
-		return bi;
-	}
-
 	void OnTriggerEnter(Collider ci) {
-		BlockScript bi 				= GetBlock(ci);
+		BlockScript bi 				= BlockScript.GetBlock(ci);
 		if (bi != null) {
 			mAllContacts.Add(bi);
 		}
 	}
 
 	void OnTriggerExit(Collider ci) {
-		BlockScript bi 				= GetBlock(ci);
+		BlockScript bi 				= BlockScript.GetBlock(ci);
 		if (bi != null) {
 			mAllContacts.Remove(bi);
 		}

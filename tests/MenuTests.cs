@@ -157,17 +157,20 @@ public class MenuTests : GameTest
 		Assert.Equal(-1, MainScript.mCurrentScenarioID);
 	}
 
-	[Fact]
-	public void BackAndEscapeLeaveTheSceneryChooserForTheStartScreen()
+	[Theory]
+	[InlineData("choosescene", "startscene")]
+	[InlineData("chooselevel_freepack1", "choosescene")]
+	public void BackAndEscapeLeaveAChooser(string chooser, string back)
 	{
 		StartGame();
-		Load("choosescene");
+		MainScript.mCurrentScenarioID = 0;
+		Load(chooser);
 		Tap("backbutton");
-		Assert.Equal("startscene", Application.loadedLevelName);
-		Load("choosescene");
+		Assert.Equal(back, Application.loadedLevelName);
+		Load(chooser);
 		Host.KeyUp(KeyCode.Escape);
 		Host.Run(0.1f);
-		Assert.Equal("startscene", Application.loadedLevelName);
+		Assert.Equal(back, Application.loadedLevelName);
 	}
 
 	[Fact]
@@ -180,13 +183,6 @@ public class MenuTests : GameTest
 		Assert.Equal("chooselevel_freepack1", Application.loadedLevelName);
 		Tap("1-1");
 		Assert.Equal("level_f1_1_1", Application.loadedLevelName);
-		Load("chooselevel_freepack1");
-		Tap("backbutton");
-		Assert.Equal("choosescene", Application.loadedLevelName);
-		Load("chooselevel_freepack1");
-		Host.KeyUp(KeyCode.Escape);
-		Host.Run(0.1f);
-		Assert.Equal("choosescene", Application.loadedLevelName);
 	}
 
 	[Fact]

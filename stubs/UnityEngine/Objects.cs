@@ -235,8 +235,6 @@ namespace UnityEngine
 		Transform mParent;
 		internal List<Transform> mChildren = new List<Transform>();
 
-		public Vector3 localPosition { get { return mLocalPosition; } set { mLocalPosition = value; } }
-		public Quaternion localRotation { get { return mLocalRotation; } set { mLocalRotation = value; } }
 		public Vector3 localScale { get { return mLocalScale; } set { mLocalScale = value; } }
 		public Vector3 localEulerAngles { get { return mLocalRotation.eulerAngles; } set { mLocalRotation = Quaternion.Euler(value); } }
 
