@@ -256,9 +256,11 @@ namespace UnityEngine
 			return b;
 		}
 
-		static T[] All<T>() where T : Component
+		// The joints between two simulated bodies.
+		static T[] Joints<T>(Dictionary<Rigidbody, Group> groups) where T : Joint
 		{
-			return Object.FindObjectsOfType(typeof(T)).Cast<T>().Where(c => c.rigidbody != null).ToArray();
+			return Object.FindObjectsOfType(typeof(T)).Cast<T>().Where(j => !j.mBroken && j.rigidbody != null && groups.ContainsKey(j.rigidbody)
+				&& j.connectedBody != null && groups.ContainsKey(j.connectedBody)).ToArray();
 		}
 
 		internal static void Step(float dt)
@@ -276,7 +278,7 @@ namespace UnityEngine
 				groups[b] = g;
 			}
 
-			List<HingeJoint> hinges = All<HingeJoint>().Where(h => !h.mBroken && h.connectedBody != null && groups.ContainsKey(h.connectedBody)).ToList();
+			HingeJoint[] hinges = Joints<HingeJoint>(groups);
 			foreach (HingeJoint h in hinges) {
 				Group keep = groups[h.rigidbody], merged = groups[h.connectedBody];
 				if (keep == merged) continue;
@@ -319,7 +321,7 @@ namespace UnityEngine
 
 		static void SolveSprings(Dictionary<Rigidbody, Group> groups, float dt)
 		{
-			SpringJoint[] springs = All<SpringJoint>().Where(s => s.connectedBody != null && groups.ContainsKey(s.connectedBody)).ToArray();
+			SpringJoint[] springs = Joints<SpringJoint>(groups);
 			for (int it = 0; it < SpringIterations; it++) {
 				for (int i = 0; i < springs.Length; i++) {
 					SpringJoint s = springs[i];
