@@ -292,7 +292,13 @@ namespace UnityEngine
 				g.mVelocity = float.IsInfinity(g.mMass) ? Vector3.zero : g.mBodies.Aggregate(Vector3.zero, (v, b) => v + b.velocity * Mass(b)) / g.mMass;
 			}
 
-			SolveSprings(groups, dt);
+			SpringJoint[] springs = Joints<SpringJoint>(groups);
+			SolveSprings(springs, groups, dt);
+			HashSet<KeyValuePair<Rigidbody, Rigidbody>> joined = new HashSet<KeyValuePair<Rigidbody, Rigidbody>>();
+			foreach (Joint j in springs.Concat<Joint>(hinges)) {
+				joined.Add(new KeyValuePair<Rigidbody, Rigidbody>(j.rigidbody, j.connectedBody));
+				joined.Add(new KeyValuePair<Rigidbody, Rigidbody>(j.connectedBody, j.rigidbody));
+			}
 
 			foreach (HingeJoint h in hinges) {
 				Rigidbody c = h.connectedBody;
@@ -307,9 +313,9 @@ namespace UnityEngine
 			foreach (Group g in groups.Values.Distinct()) Move(g, g.mVelocity * dt);
 			foreach (HingeJoint h in hinges.Where(h => !h.mBroken && h.connectedBody != null)) h.connectedBody.position = h.transform.position + h.mOffset;
 
-			Collide(groups);
+			Collide(groups, joined);
 			foreach (KeyValuePair<Rigidbody, Group> p in groups) p.Key.velocity = p.Value.mVelocity;
-			SendContacts(groups);
+			SendContacts(groups, joined);
 		}
 
 		static float Mass(Rigidbody b) { return b.isKinematic ? float.PositiveInfinity : Math.Max(b.mass, 1e-4f); }
@@ -319,9 +325,8 @@ namespace UnityEngine
 			foreach (Rigidbody b in g.mBodies) b.transform.position += delta;
 		}
 
-		static void SolveSprings(Dictionary<Rigidbody, Group> groups, float dt)
+		static void SolveSprings(SpringJoint[] springs, Dictionary<Rigidbody, Group> groups, float dt)
 		{
-			SpringJoint[] springs = Joints<SpringJoint>(groups);
 			for (int it = 0; it < SpringIterations; it++) {
 				for (int i = 0; i < springs.Length; i++) {
 					SpringJoint s = springs[i];
@@ -364,7 +369,14 @@ namespace UnityEngine
 			return push;
 		}
 
-		static void Collide(Dictionary<Rigidbody, Group> groups)
+		// Bodies joined by a joint, or carried together by a hinge, don't collide.
+		static bool Joined(Collider a, Collider b, Dictionary<Rigidbody, Group> groups, HashSet<KeyValuePair<Rigidbody, Rigidbody>> joined)
+		{
+			Rigidbody ra = a.attachedBody, rb = b.attachedBody;
+			return ra != null && rb != null && (groups[ra] == groups[rb] || joined.Contains(new KeyValuePair<Rigidbody, Rigidbody>(ra, rb)));
+		}
+
+		static void Collide(Dictionary<Rigidbody, Group> groups, HashSet<KeyValuePair<Rigidbody, Rigidbody>> joined)
 		{
 			List<Collider> solids = Colliders().Where(c => !c.isTrigger).ToList();
 			Group[] owner = solids.Select(c => { Rigidbody b = c.attachedBody; return b == null || b.isKinematic ? null : groups[b]; }).ToArray();
@@ -373,7 +385,7 @@ namespace UnityEngine
 				for (int i = 0; i < solids.Count; i++) {
 					for (int j = 0; j < solids.Count; j++) {
 						Group ga = owner[i], gb = owner[j];
-						if (ga == null || ga == gb || (gb != null && j < i)) continue;
+						if (ga == null || ga == gb || (gb != null && j < i) || Joined(solids[i], solids[j], groups, joined)) continue;
 						Vector3 push = Penetration(solids[i].bounds, solids[j]);
 						if (push == Vector3.zero) continue;
 						moved = true;
@@ -405,7 +417,7 @@ namespace UnityEngine
 			return ba.Intersects(bb);
 		}
 
-		static void SendContacts(Dictionary<Rigidbody, Group> groups)
+		static void SendContacts(Dictionary<Rigidbody, Group> groups, HashSet<KeyValuePair<Rigidbody, Rigidbody>> joined)
 		{
 			HashSet<KeyValuePair<Collider, Collider>> now = new HashSet<KeyValuePair<Collider, Collider>>();
 			List<Collider> all = Colliders();
@@ -414,7 +426,7 @@ namespace UnityEngine
 					Rigidbody ra = all[i].attachedBody, rb = all[j].attachedBody;
 					if (ra == rb) continue;
 					bool trigger = all[i].isTrigger || all[j].isTrigger;
-					if (!trigger && ra != null && rb != null && groups[ra] == groups[rb]) continue;
+					if (!trigger && Joined(all[i], all[j], groups, joined)) continue;
 					if (Touching(all[i], all[j])) now.Add(new KeyValuePair<Collider, Collider>(all[i], all[j]));
 				}
 			}
