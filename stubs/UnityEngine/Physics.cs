@@ -313,9 +313,11 @@ namespace UnityEngine
 			foreach (Group g in groups.Values.Distinct()) Move(g, g.mVelocity * dt);
 			foreach (HingeJoint h in hinges.Where(h => !h.mBroken && h.connectedBody != null)) h.connectedBody.position = h.transform.position + h.mOffset;
 
-			Collide(groups, joined);
+			List<Collider> colliders = Colliders();
+			Rigidbody[] bodyOf = colliders.Select(c => c.attachedBody).ToArray();
+			Collide(colliders, bodyOf, groups, joined);
 			foreach (KeyValuePair<Rigidbody, Group> p in groups) p.Key.velocity = p.Value.mVelocity;
-			SendContacts(groups, joined);
+			SendContacts(colliders, bodyOf, groups, joined);
 		}
 
 		static float Mass(Rigidbody b) { return b.isKinematic ? float.PositiveInfinity : Math.Max(b.mass, 1e-4f); }
@@ -370,23 +372,21 @@ namespace UnityEngine
 		}
 
 		// Bodies joined by a joint, or carried together by a hinge, don't collide.
-		static bool Joined(Collider a, Collider b, Dictionary<Rigidbody, Group> groups, HashSet<KeyValuePair<Rigidbody, Rigidbody>> joined)
+		static bool Joined(Rigidbody ra, Rigidbody rb, Dictionary<Rigidbody, Group> groups, HashSet<KeyValuePair<Rigidbody, Rigidbody>> joined)
 		{
-			Rigidbody ra = a.attachedBody, rb = b.attachedBody;
 			return ra != null && rb != null && (groups[ra] == groups[rb] || joined.Contains(new KeyValuePair<Rigidbody, Rigidbody>(ra, rb)));
 		}
 
-		static void Collide(Dictionary<Rigidbody, Group> groups, HashSet<KeyValuePair<Rigidbody, Rigidbody>> joined)
+		static void Collide(List<Collider> all, Rigidbody[] bodyOf, Dictionary<Rigidbody, Group> groups, HashSet<KeyValuePair<Rigidbody, Rigidbody>> joined)
 		{
-			List<Collider> solids = Colliders().Where(c => !c.isTrigger).ToList();
-			Group[] owner = solids.Select(c => { Rigidbody b = c.attachedBody; return b == null || b.isKinematic ? null : groups[b]; }).ToArray();
+			Group[] owner = bodyOf.Select(b => b == null || b.isKinematic ? null : groups[b]).ToArray();
 			for (int it = 0; it < Iterations; it++) {
 				bool moved = false;
-				for (int i = 0; i < solids.Count; i++) {
-					for (int j = 0; j < solids.Count; j++) {
+				for (int i = 0; i < all.Count; i++) {
+					for (int j = 0; j < all.Count; j++) {
 						Group ga = owner[i], gb = owner[j];
-						if (ga == null || ga == gb || (gb != null && j < i) || Joined(solids[i], solids[j], groups, joined)) continue;
-						Vector3 push = Penetration(solids[i].bounds, solids[j]);
+						if (ga == null || ga == gb || (gb != null && j < i) || all[i].isTrigger || all[j].isTrigger || Joined(bodyOf[i], bodyOf[j], groups, joined)) continue;
+						Vector3 push = Penetration(all[i].bounds, all[j]);
 						if (push == Vector3.zero) continue;
 						moved = true;
 						float share = gb == null ? 1 : gb.mMass / (ga.mMass + gb.mMass);
@@ -417,16 +417,14 @@ namespace UnityEngine
 			return ba.Intersects(bb);
 		}
 
-		static void SendContacts(Dictionary<Rigidbody, Group> groups, HashSet<KeyValuePair<Rigidbody, Rigidbody>> joined)
+		static void SendContacts(List<Collider> all, Rigidbody[] bodyOf, Dictionary<Rigidbody, Group> groups, HashSet<KeyValuePair<Rigidbody, Rigidbody>> joined)
 		{
 			HashSet<KeyValuePair<Collider, Collider>> now = new HashSet<KeyValuePair<Collider, Collider>>();
-			List<Collider> all = Colliders();
 			for (int i = 0; i < all.Count; i++) {
 				for (int j = i + 1; j < all.Count; j++) {
-					Rigidbody ra = all[i].attachedBody, rb = all[j].attachedBody;
-					if (ra == rb) continue;
+					if (bodyOf[i] == bodyOf[j]) continue;
 					bool trigger = all[i].isTrigger || all[j].isTrigger;
-					if (!trigger && Joined(all[i], all[j], groups, joined)) continue;
+					if (!trigger && Joined(bodyOf[i], bodyOf[j], groups, joined)) continue;
 					if (Touching(all[i], all[j])) now.Add(new KeyValuePair<Collider, Collider>(all[i], all[j]));
 				}
 			}
