@@ -40,13 +40,14 @@ public static class Scenes
 		Player(PlayerScript.GameMode.Reach, target).mAssignmentText = new List<string> { "Put the block", "onto the platform!" };
 	}
 
-	// Free build: a block creator fills its place with blocks to build with.
+	// Free build: a block creator fills its place with blocks to build with. It is made after the
+	// PlayerScript, so that the saved world is loaded before the creator looks at its place.
 	static void FreeBuild()
 	{
 		Box("Floor", new Vector3(0, -0.5f, 0), new Vector3(30, 1, 1)).isStatic = true;
-		Creator(new Vector3(-4, 0.5f, 0), BlockPrefab());
 		Crane(new Vector3(0, 6, 0));
 		Player(PlayerScript.GameMode.FreeBuild).mAssignmentText = new List<string> { "Build what you like!" };
+		Creator(new Vector3(-4, 0.5f, 0), BlockPrefab());
 	}
 
 	public static Transform BlockPrefab()

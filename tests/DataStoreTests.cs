@@ -98,8 +98,11 @@ public class DataStoreTests : GameTest
 		Moveables().Single().transform.position = new Vector3(3, 0.5f, 0);
 		Host.Run(1.5f);
 		Host.Pause();
+		Vector3[] saved = Moveables().Select(b => b.transform.position).ToArray();
 		Load("freebuild1");
 		Assert.Contains(Moveables(), b => Vector3.Distance(b.transform.position, new Vector3(3, 0.5f, 0)) < 0.1f);
+		Assert.Equal(saved.Length, Moveables().Length);
+		Assert.All(saved, p => Assert.Contains(Moveables(), b => Vector3.Distance(b.transform.position, p) < 0.1f));
 		Assert.All(Moveables(), b => Assert.Equal("Block(Clone)", b.name));
 		Tap("menu/but_ok");
 		Tap("restart2");
