@@ -20,7 +20,7 @@ public class BlockScript : MonoBehaviour {
 	public	bool 				mCanNotGrab;
 	public	RotationMatchType 	mRotationMatchType;
 
-	HashSet<BlockScript> 		mContacts = new HashSet<BlockScript>();
+	Dictionary<BlockScript, int> mContacts = new Dictionary<BlockScript, int>(); // each touching block, with the number of collider pairs that touch
 	int 						mCollidersInWater;
 	float 						mMass;
 	float 						mDrag;
@@ -48,13 +48,13 @@ public class BlockScript : MonoBehaviour {
 	void AddContact(Collider ci) {
 		BlockScript bi 			= GetBlock(ci);
 		if (bi != null && bi != this) {
-			mContacts.Add(bi);
+			mContacts[bi] 		= (mContacts.ContainsKey(bi) ? mContacts[bi] : 0) + 1;
 		}
 	}
 
 	void RemoveContact(Collider ci) {
 		BlockScript bi 			= GetBlock(ci);
-		if (bi != null) {
+		if (bi != null && mContacts.ContainsKey(bi) && --mContacts[bi] == 0) {
 			mContacts.Remove(bi);
 		}
 	}
@@ -77,7 +77,7 @@ public class BlockScript : MonoBehaviour {
 	}
 
 	public bool HasContactWith(BlockScript b) {
-		return mContacts.Contains(b);
+		return mContacts.ContainsKey(b);
 	}
 
 	// b is reached through a chain of touching blocks
@@ -91,7 +91,7 @@ public class BlockScript : MonoBehaviour {
 			if (current == b) {
 				return true;
 			}
-			foreach (BlockScript next in current.mContacts) {
+			foreach (BlockScript next in current.mContacts.Keys) {
 				if (seen.Add(next)) {
 					open.Enqueue(next);
 				}
@@ -170,7 +170,7 @@ public class BlockScript : MonoBehaviour {
 		g.transform.localScale 		= transform.localScale;
 		g.particleEmitter.Emit();
 
-		if (MainScript.GetPlaySound()) AudioSource.PlayClipAtPoint(MainScript.GetExplodeClip(), Vector2.zero);
+		if (MainScript.GetPlaySound()) AudioSource.PlayClipAtPoint(MainScript.GetExplodeClip(), transform.position);
 	}
 
 	public void SetBackgroundMatchFlashing(bool flashing) {

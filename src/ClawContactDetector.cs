@@ -5,17 +5,20 @@ using System.Collections.Generic;
  */
 public class ClawContactDetector : MonoBehaviour {
 	public	HashSet<BlockScript> 	mAllContacts = new HashSet<BlockScript>();
+	Dictionary<BlockScript, int> 	mColliderCounts = new Dictionary<BlockScript, int>();
 
 	void OnTriggerEnter(Collider ci) {
 		BlockScript bi 				= BlockScript.GetBlock(ci);
 		if (bi != null) {
 			mAllContacts.Add(bi);
+			mColliderCounts[bi] 	= (mColliderCounts.ContainsKey(bi) ? mColliderCounts[bi] : 0) + 1;
 		}
 	}
 
 	void OnTriggerExit(Collider ci) {
 		BlockScript bi 				= BlockScript.GetBlock(ci);
-		if (bi != null) {
+		if (bi != null && mColliderCounts.ContainsKey(bi) && --mColliderCounts[bi] == 0) {
+			mColliderCounts.Remove(bi);
 			mAllContacts.Remove(bi);
 		}
 	}

@@ -60,9 +60,9 @@ public class RateItMenu : MonoBehaviour {
 		Texture ratenow = MainScript.GetTexture("rating/but_ratenow");
 		
 		int buttonHeight = 40;
-		float s1 = neverever.width * neverever.height / (float)buttonHeight;
-		float s2 = anothertime.width * anothertime.height / (float)buttonHeight;
-		float s3 = ratenow.width * ratenow.height / (float)buttonHeight;
+		float s1 = neverever.width * buttonHeight / (float)neverever.height;
+		float s2 = anothertime.width * buttonHeight / (float)anothertime.height;
+		float s3 = ratenow.width * buttonHeight / (float)ratenow.height;
 		float yoff = 5;
 		float ystart = my + mh2 - 35 - buttonHeight*2;
 		

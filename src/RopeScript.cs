@@ -133,7 +133,7 @@ public class RopeScript : MonoBehaviour
 	public Vector3 getRopePos (float parameter)
 	{
 		float searchParam = Mathf.Clamp01 (parameter);
-		searchParam *= mRopeBodies.Count;
+		searchParam *= mRopeBodies.Count - 1;
 		int index0 = (int)searchParam;
 		int index1 = index0 + 1;
 		if (index0 == mRopeBodies.Count) {

@@ -30,6 +30,7 @@ public class HookScript : MonoBehaviour {
 
 	// All currently in contact with the claw
 	HashSet<BlockScript> 		mAllContacts;
+	Dictionary<BlockScript, int> mColliderCounts = new Dictionary<BlockScript, int>();
 	public	CraneScript			mCrane;
 	public	Material 			mRopeMaterial;	
 	public	List<GameObject> 	mClaws;
@@ -165,7 +166,7 @@ public class HookScript : MonoBehaviour {
 	
 	public Vector3 getRopePos(float parameter) {
 		float idx 						= Mathf.Clamp01(parameter);
-		idx								*= mRopeBodies.Count;
+		idx								*= mRopeBodies.Count - 1;
 		int beg 						= (int)idx;
 		int next						= beg + 1;
 		if (beg == mRopeBodies.Count) {
@@ -342,7 +343,7 @@ public class HookScript : MonoBehaviour {
 		g.transform.localScale 				= transform.localScale;
 		g.particleEmitter.Emit();
 
-		if (MainScript.GetPlaySound()) AudioSource.PlayClipAtPoint(MainScript.GetExplodeClip(), Vector2.zero);
+		if (MainScript.GetPlaySound()) AudioSource.PlayClipAtPoint(MainScript.GetExplodeClip(), transform.position);
 	}
 	
 	void OnCollisionEnter(Collision ci) {
@@ -356,6 +357,7 @@ public class HookScript : MonoBehaviour {
 			return;
 		}
 		mAllContacts.Add(bi);
+		mColliderCounts[bi] 			= (mColliderCounts.ContainsKey(bi) ? mColliderCounts[bi] : 0) + 1;
 	}
 	void OnCollisionExit(Collision ci) {
 		BlockScript bi 					= ci.gameObject.GetComponent<BlockScript>();
@@ -367,7 +369,10 @@ public class HookScript : MonoBehaviour {
 		if (bi == null) {
 			return;
 		}
-		mAllContacts.Remove(bi);
+		if (mColliderCounts.ContainsKey(bi) && --mColliderCounts[bi] == 0) {
+			mColliderCounts.Remove(bi);
+			mAllContacts.Remove(bi);
+		}
 	}
 	
 	public bool IsTouchingBlock() {

@@ -49,12 +49,18 @@ public abstract class GameTest
 	protected static bool Shows(string what) { return Host.Drawn.Any(d => Names(d, what)); }
 	protected static bool Printed(string what) { return Host.Lines.Any(l => l.Contains(what)); }
 
-	// Taps the middle of the first button, texture or label that shows this.
-	protected static void Tap(string what)
+	// The screen rectangle (x, y, width, height) of the first button, texture or label that shows this.
+	protected static float[] Area(string what)
 	{
 		string line = Host.Drawn.First(d => Names(d, what));
 		string[] r = line.Substring(line.IndexOf('[') + 1, line.IndexOf(']') - line.IndexOf('[') - 1).Split(' ', ',', 'x');
-		float[] n = r.Select(s => float.Parse(s, CultureInfo.InvariantCulture)).ToArray();
+		return r.Select(s => float.Parse(s, CultureInfo.InvariantCulture)).ToArray();
+	}
+
+	// Taps the middle of the first button, texture or label that shows this.
+	protected static void Tap(string what)
+	{
+		float[] n = Area(what);
 		Host.Tap(n[0] + n[2] / 2, n[1] + n[3] / 2);
 		Host.Run(0.1f);
 	}

@@ -20,6 +20,16 @@ public class GameplayTests : GameTest
 		return b;
 	}
 
+	// A block of two colliders side by side, each half of it.
+	static BlockScript TwoParts(float x, float y)
+	{
+		GameObject g = new GameObject("Block");
+		g.transform.position = new Vector3(x, y, 0);
+		for (int side = -1; side <= 1; side += 2) Scenes.Box("Part", new Vector3(x + side * 0.25f, y, 0), new Vector3(0.5f, 1, 1), g.transform);
+		g.AddComponent<Rigidbody>();
+		return g.AddComponent<BlockScript>();
+	}
+
 	static void Water(float x, float y, float w, float h)
 	{
 		GameObject water = Scenes.Box("Water", new Vector3(x, y, 0), new Vector3(w, h, 1));
@@ -52,21 +62,24 @@ public class GameplayTests : GameTest
 	}
 
 	[Theory]
-	[InlineData(false)]
-	[InlineData(true)]
-	public void TheClawGrabsTheBlockBelowItAndLetsItGo(bool grabbedBecomesChild)
+	[InlineData(false, 1)]
+	[InlineData(true, 1)]
+	[InlineData(false, 2)]
+	public void TheClawGrabsTheBlockBelowItAndLetsItGo(bool grabbedBecomesChild, int parts)
 	{
 		BlockScript block = null;
 		HookScript hook = null;
 		PlayLevel(() => {
 			Floor();
-			block = Block(0, 0.5f);
+			block = parts == 1 ? Block(0, 0.5f) : TwoParts(0, 0.5f);
 			hook = Scenes.Crane(new Vector3(0, 4.2f, 0));
 			hook.mGrabbedBecomesChild = grabbedBecomesChild;
 			Scenes.Player(PlayerScript.GameMode.Reach);
 		});
 		Host.Run(1);
 		Assert.Null(hook.GetGrabbedBlock());
+		block.transform.position += new Vector3(0.3f, 0, 0); // still below the claw, but a part of two leaves it
+		Host.Run(0.1f);
 		Grab();
 		Assert.Same(block, hook.GetGrabbedBlock());
 		Assert.Equal(grabbedBecomesChild, block.transform.parent == hook.transform);
@@ -149,6 +162,23 @@ public class GameplayTests : GameTest
 				Scenes.Player(mode, target);
 				return () => (smiley ?? b).transform.position = new Vector3(-6, 1, 0);
 		}
+	}
+
+	[Fact]
+	public void TheTargetIsReachedWhileAPartOfTheBlockTouchesIt()
+	{
+		BlockScript block = null;
+		PlayerScript player = PlayLevel(() => {
+			Floor();
+			Scenes.Crane(new Vector3(0, 8, 0));
+			block = TwoParts(-2, 0.5f);
+			Scenes.Player(PlayerScript.GameMode.Reach, Fixed(-6, 0.25f, 2, 0.5f));
+		});
+		block.transform.position = new Vector3(-6, 1, 0);
+		Host.Run(1);
+		block.transform.position += new Vector3(1.2f, 0, 0); // one part is still on the target, the other leaves it
+		Host.Run(7);
+		Assert.Equal(3, player.GetStars());
 	}
 
 	[Theory]

@@ -128,6 +128,8 @@ public class MenuTests : GameTest
 		StartGame(MainScript.GameEdition.CraneMissions_Lite);
 		for (int i = 0; i < 5; i++) DataStore.SetStars(MainScript.GetConfig().mScenarios[0].GetLevelFileName(i), 3);
 		Load("startscene");
+		float[] area = Area(button);
+		Assert.Equal(area[3], area[2]); // as wide as high, as the placeholder art is
 		Tap(button);
 		Assert.Null(Menu<RateItMenu>());
 		Assert.Equal(state, PlayerPrefs.GetInt("RateItMenuState", 0));
