@@ -224,8 +224,8 @@ public class HookScript : MonoBehaviour {
 		for (int i = 0; i <= VisSegements; i++) {
 			float rl 					= (float)i / VisSegements;
 			Vector3 p 					= getRopePos(rl);
-			Vector3 p0	 				= getRopePos(rl - SuctionOffMass);
-			Vector3 p1 					= getRopePos(rl + SuctionOffMass);
+			Vector3 p0	 				= getRopePos(rl - 0.1f);
+			Vector3 p1 					= getRopePos(rl + 0.1f);
 		
 			Vector3 dir 				= (p1 - p0);
 			dir.Normalize();

@@ -841,7 +841,7 @@ public class PlayerScript : MonoBehaviour {
 			sty.normal.textColor = PlayTimeColor1;
 			float starty = (float)(10 + barheight);
 
-			MainScript.DrawShadowedGUILabel(new Rect(400,starty,190,MaxPlayingTime), mStatText, sty, 0.7f);
+			MainScript.DrawShadowedGUILabel(new Rect(400,starty,190,60), mStatText, sty, 0.7f);
 			
 			sty.font = MainScript.GetFont15();
 			starty+=8;
@@ -918,7 +918,7 @@ public class PlayerScript : MonoBehaviour {
 			const float buttonwidth = 65.0f;
 			
 			float h  = buttonwidth / menubutton.width * menubutton.height;
-			float b  = buttonwidth * BorderDistTop;
+			float b  = buttonwidth * 0.25f;
 			float by = b1y + b1h+ - b - h;
 			float bx = b1x + (frameSize - b - buttonwidth*2)*0.5f;
 			
@@ -969,7 +969,7 @@ public class PlayerScript : MonoBehaviour {
 			float buttonwidth = 65.0f;
 			
 			float h  = buttonwidth / menubutton.width * menubutton.height;
-			float b  = buttonwidth * BorderDistTop;
+			float b  = buttonwidth * 0.25f;
 			
 			float hr  = h / ratebutton.height * ratebutton.width;
 			
@@ -1103,7 +1103,7 @@ public class PlayerScript : MonoBehaviour {
 			var frame = MainScript.GetSmallFrame();
 			
 			float buttonwidth = 50.0f;
-			float bb  = buttonwidth * BorderDistTop;
+			float bb  = buttonwidth * 0.25f;
 			
 			float ratio = (float)pausebutton.height / (float)pausebutton.width;
 			float h  = buttonwidth * ratio;
@@ -1119,7 +1119,7 @@ public class PlayerScript : MonoBehaviour {
 			
 			var b1yy = (MainScript.GUIHeight() - b1y -h1) * 0.5f;
 			
-			GUI.color = new Color(1,1,1,BorderDistX);
+			GUI.color = new Color(1,1,1,0.4f);
 			
 			GUI.DrawTexture( new Rect(0, 0, MainScript.GUIWidth(),MainScript.GUIHeight()), MainScript.GetTextureBlack() );
 			GUI.color = new Color(1,1,1,0.6f);
