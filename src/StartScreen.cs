@@ -9,7 +9,7 @@ public class StartScreen : MonoBehaviour {
 	float mDevMessageFade;
 	// Use this for initialization
 	void Start () {
-		MainScript.mCurrentMenuDepth = 10;
+		MainScript.mCurrentMenuDepth = MainScript.BaseMenuDepth;
 		if (DataStore.GetCurrentDevMessageSeen()) {
 			MainScript.SetPage ("/start", true, false);
 			mPlayIt = true;
@@ -27,7 +27,7 @@ public class StartScreen : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
-		if (MainScript.mCurrentMenuDepth != 10) {
+		if (MainScript.mCurrentMenuDepth != MainScript.BaseMenuDepth) {
 			return;
 		}
 		if (Input.GetKeyUp (KeyCode.Escape) ) {
@@ -48,7 +48,7 @@ public class StartScreen : MonoBehaviour {
 			GUI.DrawTexture (new Rect (0, 0, MainScript.GUIWidth (), MainScript.GUIHeight ()), mBackground);
 		}
 
-		if (MainScript.mCurrentMenuDepth != 10) {
+		if (MainScript.mCurrentMenuDepth != MainScript.BaseMenuDepth) {
 			MainScript.ResetGUIMatrix();
 			return;
 		}

@@ -110,7 +110,7 @@ public class PlayerScript : MonoBehaviour {
 	
 	void Start(){
 		SetPage("start", false);
-		MainScript.mCurrentMenuDepth = 10;
+		MainScript.mCurrentMenuDepth = MainScript.BaseMenuDepth;
 		
 		if(mGameMode==GameMode.FreeBuild){
 			DataStore.LoadFreeBuildWorld(Application.loadedLevelName);
@@ -478,12 +478,12 @@ public class PlayerScript : MonoBehaviour {
 	}
 	
 	private bool IsGameRunning(){
-		return !mShowPauseMenu && mGameStarted && !mGameLost && !mReallyWon && (MainScript.mCurrentMenuDepth==10);
+		return !mShowPauseMenu && mGameStarted && !mGameLost && !mReallyWon && (MainScript.mCurrentMenuDepth==MainScript.BaseMenuDepth);
 	}
 	
 	private static int mSimFingerID = 0;
 	bool IsPhysicsSimulated(){
-		return !mShowPauseMenu && !mReallyWon && (MainScript.mCurrentMenuDepth==10);
+		return !mShowPauseMenu && !mReallyWon && (MainScript.mCurrentMenuDepth==MainScript.BaseMenuDepth);
 	}
 	
 	void KeyBackAction(){
@@ -506,7 +506,7 @@ public class PlayerScript : MonoBehaviour {
 		
 		Time.timeScale = IsPhysicsSimulated() ? MainScript.GetPhysicsTimeScale() : 0;
 		
-		if(MainScript.mCurrentMenuDepth!=10){
+		if(MainScript.mCurrentMenuDepth!=MainScript.BaseMenuDepth){
 			return;
 		}
 		
@@ -738,7 +738,7 @@ public class PlayerScript : MonoBehaviour {
 	
 	public void OnGUI(){
 
-		if(MainScript.mCurrentMenuDepth != 10){
+		if(MainScript.mCurrentMenuDepth != MainScript.BaseMenuDepth){
 			return;
 		}
 
@@ -901,7 +901,7 @@ public class PlayerScript : MonoBehaviour {
 			var b1x = (MainScript.GUIWidth() - frameSize)*0.5f;
 			var b1y = Mathf.Max(barheight2,barheight) + 20;
 			
-			GUI.color = new Color(1,1,1,0.6f);
+			GUI.color = new Color(1,1,1,MenuTransparency);
 			GUI.DrawTexture( new Rect((MainScript.GUIWidth() - frameSize)*0.5f, b1y, frameSize,b1h), bframe);
 			
 			GUI.color = Color.white;
@@ -910,12 +910,12 @@ public class PlayerScript : MonoBehaviour {
 
 			MainScript.DrawShadowedGUILabel(new Rect(b1x,b1y,frameSize, b1h*0.75f),text, sty, 2.0f);
 			
-			GUI.color = new Color(1,1,1,0.6f);
+			GUI.color = new Color(1,1,1,MenuTransparency);
 			
 			var retrybutton = MainScript.GetRetryButton();
 			var menubutton = MainScript.GetMenuButton();
 
-			const float buttonwidth = 65.0f;
+			const float buttonwidth = MenuButtonWidth;
 			
 			float h  = buttonwidth / menubutton.width * menubutton.height;
 			float b  = buttonwidth * 0.25f;
@@ -953,12 +953,12 @@ public class PlayerScript : MonoBehaviour {
 			var b1x = (MainScript.GUIWidth() - frameSize)*0.5f;
 			var b1y = Mathf.Max(barheight, barheight2) + 20;
 			
-			GUI.color = new Color(1,1,1,0.6f);
+			GUI.color = new Color(1,1,1,MenuTransparency);
 			GUI.DrawTexture( new Rect((MainScript.GUIWidth() - frameSize)*0.5f, b1y, frameSize,b1h), bframe);
 			
 			GUI.color = Color.white;
 			
-			GUI.color = new Color(1,1,1,0.6f);
+			GUI.color = new Color(1,1,1,MenuTransparency);
 
 			var retrybutton = MainScript.GetRetryButton();
 			var menubutton = MainScript.GetMenuButton();
@@ -966,7 +966,7 @@ public class PlayerScript : MonoBehaviour {
 			var ratebutton = MainScript.GetRateItButton();
 			var buygame = MainScript.GetTexture("rating/but_buygame");
 
-			float buttonwidth = 65.0f;
+			float buttonwidth = MenuButtonWidth;
 			
 			float h  = buttonwidth / menubutton.width * menubutton.height;
 			float b  = buttonwidth * 0.25f;
@@ -1068,7 +1068,7 @@ public class PlayerScript : MonoBehaviour {
 			var b1x = (MainScript.GUIWidth() - frameSize)*0.5f;
 			var b1y = Mathf.Max(barheight,barheight2) + 20;
 			
-			GUI.color = new Color(1,1,1,0.6f);
+			GUI.color = new Color(1,1,1,MenuTransparency);
 			GUI.DrawTexture( new Rect(b1x, b1y, frameSize,b1h), bframe);
 			
 			var okbutton = MainScript.GetOKButton();
@@ -1122,7 +1122,7 @@ public class PlayerScript : MonoBehaviour {
 			GUI.color = new Color(1,1,1,0.4f);
 			
 			GUI.DrawTexture( new Rect(0, 0, MainScript.GUIWidth(),MainScript.GUIHeight()), MainScript.GetTextureBlack() );
-			GUI.color = new Color(1,1,1,0.6f);
+			GUI.color = new Color(1,1,1,MenuTransparency);
 			GUI.DrawTexture( new Rect(b1x, b1yy, w1,h1), frame);
 			
 			float bx = b1x + w1 * 0.5f - ((buttonwidth*3 + bb*2) * 0.5f);

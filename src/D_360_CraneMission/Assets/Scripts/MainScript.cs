@@ -197,7 +197,7 @@ public class MainScript : MonoBehaviour
 		}
 		enableAdUnit(!BuyMenu.Article_AdRemover.GetInstance().IsBought());
 		
-		Application.LoadLevel("startscene");
+		Application.LoadLevel(Scene_StartScreen);
 		
 	}
 	
