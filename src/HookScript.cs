@@ -498,11 +498,11 @@ public class HookScript : MonoBehaviour {
 	}
 	
 	void UpdateCraneArm() {
-		Transform mCraneBody 				= mCrane.transform;
+		Transform craneBody 				= mCrane.transform;
 		Vector3 camPos 						= Camera.main.transform.position + new Vector3(0, 4, -1);
 		camPos.x							= 0;
 		
-		Vector3 craneDir 					= mCraneBody.transform.position - camPos;
+		Vector3 craneDir 					= craneBody.transform.position - camPos;
 		Vector3 crossPrev					= new Vector3(0.01f, 1, 0.01f); // Something very close to up.
 
 		Vector3 right 						= Vector3.Cross(crossPrev, craneDir);
@@ -516,7 +516,7 @@ public class HookScript : MonoBehaviour {
 		rot.SetColumn(0, right);
 		rot.SetColumn(1, up);
 		rot.SetColumn(2, craneDir);
-		Vector3 craneArmPos					= mCraneBody.transform.position - rot.MultiplyVector(mCraneBodyLocalPos);
+		Vector3 craneArmPos					= craneBody.transform.position - rot.MultiplyVector(mCraneBodyLocalPos);
 		
 		mArm.transform.rotation 			= QuaternionFromMatrix(rot);
 		mArm.transform.position				= craneArmPos;

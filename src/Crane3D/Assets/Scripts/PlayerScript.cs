@@ -833,7 +833,7 @@ public class PlayerScript : MonoBehaviour {
 		GUI.color = Color.white;
 
 		if(mGameStarted && mGameMode != GameMode.FreeBuild){
-			var mStatText = string.Format("{0:f1}", mPlayTime);
+			var stattext = string.Format("{0:f1}", mPlayTime);
 			var sty = new GUIStyle();
 			sty.alignment = TextAnchor.UpperRight;
 			
@@ -841,7 +841,7 @@ public class PlayerScript : MonoBehaviour {
 			sty.normal.textColor = PlayTimeColor1;
 			float starty = (float)(10 + barheight);
 
-			MainScript.DrawShadowedGUILabel(new Rect(400,starty,190,60), mStatText, sty, 0.7f);
+			MainScript.DrawShadowedGUILabel(new Rect(400,starty,190,60), stattext, sty, 0.7f);
 			
 			sty.font = MainScript.GetFont15();
 			starty+=8;
@@ -1491,17 +1491,17 @@ public class PlayerScript : MonoBehaviour {
 			BlockScript currentbestblock = null;
 			
 			for(int m=0; m<freelist.Count; m++){
-				var frushup = freelist[m];
-				if(tms.fmapped.Contains(frushup)){
+				var frontcandidate = freelist[m];
+				if(tms.fmapped.Contains(frontcandidate)){
 					continue;
 				}
 				
-				if(currentlyGrabbed == frushup){
+				if(currentlyGrabbed == frontcandidate){
 					continue;
 				}
 				
 				if(backmap.mRotationMatchType == BlockScript.RotationMatchType.Equivalence180){
-					var angle = Vector3.Angle(backvec, frushup.transform.rotation * YAxis);
+					var angle = Vector3.Angle(backvec, frontcandidate.transform.rotation * YAxis);
 					var delt = Mathf.Min(180 - angle, angle);
 					
 					if(delt>MaxAngleMatchDelta){					
@@ -1510,7 +1510,7 @@ public class PlayerScript : MonoBehaviour {
 				}
 				
 				if(backmap.mRotationMatchType == BlockScript.RotationMatchType.Equivalence90){
-					var angle = Vector3.Angle(backvec, frushup.transform.rotation * YAxis);
+					var angle = Vector3.Angle(backvec, frontcandidate.transform.rotation * YAxis);
 					var delt = Mathf.Min(180 - angle, Mathf.Abs(90 - angle), angle);
 					
 					if(delt>MaxAngleMatchDelta){					
@@ -1519,7 +1519,7 @@ public class PlayerScript : MonoBehaviour {
 				}
 				
 				
-				Vector2 dist = frushup.transform.position - tms.frontblock.transform.position;
+				Vector2 dist = frontcandidate.transform.position - tms.frontblock.transform.position;
 				var dist2 = dist - td.distance;
 
 		
@@ -1541,7 +1541,7 @@ public class PlayerScript : MonoBehaviour {
 
 				if(currentbestvalue > val){
 					currentbestvalue = val;
-					currentbestblock = frushup;
+					currentbestblock = frontcandidate;
 				}
 			}
 			

@@ -124,9 +124,9 @@ public class GScrollView : MonoBehaviour
 		
 		if (Input.GetMouseButtonUp(0) && mDownButton != null)
 		{
-			Vector2 mUpMousePos = Input.mousePosition;
-			mUpMousePos.y = -mUpMousePos.y;
-			float dist = Vector2.Distance(mUpMousePos, mDownMousePos)/Screen.width;
+			Vector2 upMousePos = Input.mousePosition;
+			upMousePos.y = -upMousePos.y;
+			float dist = Vector2.Distance(upMousePos, mDownMousePos)/Screen.width;
 			if (dist < NormalizedPressedDist  && GetTouchedButton() == mDownButton && mDownButton.mListener != null)
 			{
 				mDownButton.mListener.ScrollButtonClicked(mDownButton);
@@ -137,13 +137,13 @@ public class GScrollView : MonoBehaviour
 		
 		if (Input.GetMouseButton(0))
 		{	
-			Vector2 mCurMousePos = Input.mousePosition;
+			Vector2 curMousePos = Input.mousePosition;
 			
 			//y flipped
-			mCurMousePos.y = -mCurMousePos.y;
+			curMousePos.y = -curMousePos.y;
 			
 			//distance is at first screenspace distance, then transposed to gui space
-			Vector2 distance = (mCurMousePos-mDownMousePos) / Screen.width * MainScript.GUIWidth();
+			Vector2 distance = (curMousePos-mDownMousePos) / Screen.width * MainScript.GUIWidth();
 			Vector2 curScrollOffset = mDownScrollOffset + distance;
 			if (Time.deltaTime > 0)
 			{
@@ -230,24 +230,24 @@ public class GScrollView : MonoBehaviour
 		
 		foreach(ScrollButton b in mButtons)
 		{
-			Rect mRect = b.mRect;
-			mRect.x += mScrollOffset.x;
-			mRect.y += mScrollOffset.y;
+			Rect rect = b.mRect;
+			rect.x += mScrollOffset.x;
+			rect.y += mScrollOffset.y;
 			
 			//Clipping
-			if (mRect.xMax <0) continue;
-			if (mRect.xMin > MainScript.GUIWidth()) continue;
-			if (mRect.yMax<0) continue;
-			if (mRect.yMin > MainScript.GUIHeight()) continue;
+			if (rect.xMax <0) continue;
+			if (rect.xMin > MainScript.GUIWidth()) continue;
+			if (rect.yMax<0) continue;
+			if (rect.yMin > MainScript.GUIHeight()) continue;
 
 			GUI.color = b.mColor;
-			GUI.DrawTexture(mRect, b.mTexture);			
+			GUI.DrawTexture(rect, b.mTexture);			
 			
 			foreach(Image img in b.mImages)
 			{
 				textureRect = img.mRect;
-				textureRect.x += mRect.x;
-				textureRect.y += mRect.y;
+				textureRect.x += rect.x;
+				textureRect.y += rect.y;
 				GUI.color = img.mColor;
 
 				GUI.DrawTexture(textureRect, img.mTexture);
@@ -256,8 +256,8 @@ public class GScrollView : MonoBehaviour
 			foreach(Text t in b.mTexts)
 			{
 				textRect = t.mRect;
-				textRect.x += mRect.x;
-				textRect.y += mRect.y;
+				textRect.x += rect.x;
+				textRect.y += rect.y;
 				MainScript.DrawShadowedGUILabel(textRect, t.mText, t.mStyle, 2.0f);				
 			}
 		}
