@@ -35,7 +35,7 @@ public static class DataStore {
 	public static int GetTotalStars() {
 		int total = 0;
 		foreach (GlobalSettings.Scenario s in MainScript.GetConfig().mScenarios) {
-			for (int i = 0; i < s.GetLevelCount2(); i++) {
+			for (int i = 0; i < s.GetLevelCount(); i++) {
 				total += GetStars(s.GetLevelFileName(i));
 			}
 		}

@@ -22,7 +22,7 @@ public class SceneryChooser : MonoBehaviour, GScrollView.ScrollButtonClickListen
 			GScrollView.ScrollButton sb = AddButton(MainScript.GetTexture(scenario.mButtonTexture), this);
 			if (scenario.mShowLevelsDone) {
 				GScrollView.Text text = new GScrollView.Text();
-				text.mText = scenario.GetLevelsDone() + "/" + scenario.GetLevelCount2();
+				text.mText = scenario.GetLevelsDone() + "/" + scenario.GetLevelCount();
 				GUIStyle style = new GUIStyle();
 				style.alignment = TextAnchor.LowerRight;
 				style.font = MainScript.GetFont20();

@@ -102,7 +102,7 @@ public class GlobalSettings
         mLevelFileNames.Add(CreateLevelName(prefix, i));
     }
 
-    public int GetLevelCount2()
+    public int GetLevelCount()
     {
       return mLevelFileNames.Count;
     }
@@ -118,7 +118,7 @@ public class GlobalSettings
     public int GetLevelsDone()
     {
       int count = 0;
-      for (int i = 0; i < GetLevelCount2(); i++)
+      for (int i = 0; i < GetLevelCount(); i++)
       {
         if (DataStore.GetStars(GetLevelFileName(i)) > 0)
           count++;
@@ -157,7 +157,7 @@ public class GlobalSettings
 
     public int GetLevelIDFromName(string name)
     {
-      for (int i = 0; i < GetLevelCount2(); i++)
+      for (int i = 0; i < GetLevelCount(); i++)
       {
         if (name.Equals(GetLevelFileName(i)))
           return i;
@@ -168,7 +168,7 @@ public class GlobalSettings
     public bool IsLastLevel(string name)
     {
       int id = GetLevelIDFromName(name);
-      if (id == GetLevelCount2() - 1)
+      if (id == GetLevelCount() - 1)
         return true;
       return false;
     }
@@ -186,7 +186,7 @@ public class GlobalSettings
       int id = GetLevelIDFromName(name);
       if (id == -1)
         return -1;
-      if (id + 1 >= GetLevelCount2())
+      if (id + 1 >= GetLevelCount())
         return -1;
       return id + 1;
     }
@@ -228,7 +228,7 @@ public class GlobalSettings
     return e;
   }
 
-  private static EditionConfig CreateEditionAndroidFull2()
+  private static EditionConfig CreateEditionAndroidFull()
   {
     EditionConfig e = new EditionConfig();
 
@@ -289,7 +289,7 @@ public class GlobalSettings
   {
     GlobalSettings.iOSLiteVersion = CreateIOSLiteVersion();
     GlobalSettings.iOSFullVersion = CreateIOSFullVersion();
-    GlobalSettings.AndroidFullVersion = CreateEditionAndroidFull2();
+    GlobalSettings.AndroidFullVersion = CreateEditionAndroidFull();
     GlobalSettings.AndroidBuildingGame = CreateEditionAndroidBuildingGame();
     GlobalSettings.AndroidLiteVersion = CreateEditionAndroidLite();
   }

@@ -133,7 +133,7 @@ public class LevelScrollViewWrapper2 : GScrollView.ScrollButtonClickListener
         GlobalSettings.Scenario scenario = GetScenario();
 
         int levelid = 0;
-        for (int i = 0; i < scenario.GetLevelCount2(); ++i)
+        for (int i = 0; i < scenario.GetLevelCount(); ++i)
         {
             if (scenario.IsLevelUnlocked(scenario.GetLevelFileName(i)))
                 levelid = i;
@@ -143,7 +143,7 @@ public class LevelScrollViewWrapper2 : GScrollView.ScrollButtonClickListener
         unlockrow -= 1;
         mScrollView.mScrollOffset.y = mScrollView.GetTopBottomBorderDist() - (ItemSize + ItemDistY) * unlockrow;
 
-        for (int i = 0; i < scenario.GetLevelCount2(); ++i)
+        for (int i = 0; i < scenario.GetLevelCount(); ++i)
         {
             AddLevel(scenario.GetLevelFileName(i));
         }
