@@ -6,25 +6,25 @@ public class BackGroundAudio : MonoBehaviour
   {
     if (MainScript.GetPlaySound() && Time.timeScale > 0.01f)
     {
-      if (!base.audio.isPlaying)
+      if (!audio.isPlaying)
       {
-        base.audio.Play();
+        audio.Play();
       }
       return;
     }
-    base.audio.Pause();
+    audio.Pause();
   }
 
   private void Update()
   {
     if (MainScript.GetPlaySound() && Time.timeScale > 0.01f)
     {
-      if (!base.audio.isPlaying)
+      if (!audio.isPlaying)
       {
-        base.audio.Play();
+        audio.Play();
       }
       return;
     }
-    base.audio.Pause();
+    audio.Pause();
   }
 }

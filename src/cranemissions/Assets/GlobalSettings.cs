@@ -1,6 +1,4 @@
-using System;
 using System.Collections.Generic;
-using System.Runtime.InteropServices;
 using UnityEngine;
 
 public class GlobalSettings
@@ -21,11 +19,11 @@ public class GlobalSettings
     switch (e)
     {
       case MainScript.GameEdition.CraneMissions_Lite:
-        return GlobalSettings.AndroidLiteVersion;
+        return AndroidLiteVersion;
       case MainScript.GameEdition.CraneMissions_Full:
-        return GlobalSettings.AndroidFullVersion;
+        return AndroidFullVersion;
       case MainScript.GameEdition.BuildingGame:
-        return GlobalSettings.AndroidBuildingGame;
+        return AndroidBuildingGame;
     }
 
     return null;
@@ -43,7 +41,7 @@ public class GlobalSettings
 
     public EditionConfig()
     {
-      mScenarios = new List<GlobalSettings.Scenario>();
+      mScenarios = new List<Scenario>();
     }
 
     // If show new levels sign is set to true then a Show new levels sign will be shown
@@ -287,11 +285,11 @@ public class GlobalSettings
 
   static GlobalSettings()
   {
-    GlobalSettings.iOSLiteVersion = CreateIOSLiteVersion();
-    GlobalSettings.iOSFullVersion = CreateIOSFullVersion();
-    GlobalSettings.AndroidFullVersion = CreateEditionAndroidFull();
-    GlobalSettings.AndroidBuildingGame = CreateEditionAndroidBuildingGame();
-    GlobalSettings.AndroidLiteVersion = CreateEditionAndroidLite();
+    iOSLiteVersion = CreateIOSLiteVersion();
+    iOSFullVersion = CreateIOSFullVersion();
+    AndroidFullVersion = CreateEditionAndroidFull();
+    AndroidBuildingGame = CreateEditionAndroidBuildingGame();
+    AndroidLiteVersion = CreateEditionAndroidLite();
   }
 
   private static EditionConfig CreateIOSLiteVersion()
