@@ -153,7 +153,6 @@ public class HookScript : MonoBehaviour {
 		mesh.triangles 						= triangles;
 		mesh.RecalculateNormals();
 		mRopeMesh 							= mesh;
-		MeshFilter meshfilter 				= gameObject.GetComponent<MeshFilter>();
 
 		mCraneBodyLocalPos 					= mArm.transform.worldToLocalMatrix.MultiplyPoint(mCrane.transform.position); 
 		mCraneBodyLocalPos					= new Vector3(0f, -0.3f, 6.9f);
@@ -481,7 +480,6 @@ public class HookScript : MonoBehaviour {
 	}
 	
 	void Update() {
-		Vector3 v 							= Camera.mainCamera.WorldToViewportPoint(rigidbody.position);
 		UpdateVertices();
 
 		mRopeMesh.vertices 					= mRopeVertices;

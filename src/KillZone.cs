@@ -55,7 +55,6 @@ public class KillZone : MonoBehaviour {
 	void Update() {
 		MeshFilter[] allmf 					= GetComponentsInChildren<MeshFilter>();
 		Color clr							= new Color();
-		HookScript h 						= (HookScript)FindObjectOfType(typeof(HookScript));
 		foreach (MeshFilter m in allmf) {
 			Mesh mesh 						= m.mesh;
 			Color[] c 						= new Color[mesh.vertexCount];

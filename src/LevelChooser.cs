@@ -90,8 +90,8 @@ public class LevelChooser : MonoBehaviour,  GScrollView.ScrollButtonClickListene
 		mScrollView.mScrollOffset.y = mScrollView.GetTopBottomBorderDist() - (scale + 20) * (cols)        ;
 
 		for (int i = 0; i < 4 * 6; ++i) {
-			float y 				= (int)(i / 4) * (scale + 20);
-			float x 				= ((int)i % 4) * (scale + 20);
+			float y 				= (i / 4) * (scale + 20);
+			float x 				= (i % 4) * (scale + 20);
 			Texture backTex 		= GetBackTexture((int)(Random.value * 4));
 			
 			bool levelLocked 		= false;

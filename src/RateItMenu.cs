@@ -63,12 +63,9 @@ public class RateItMenu : MonoBehaviour {
 		float s1 = neverever.width * buttonHeight / (float)neverever.height;
 		float s2 = anothertime.width * buttonHeight / (float)anothertime.height;
 		float s3 = ratenow.width * buttonHeight / (float)ratenow.height;
-		float yoff = 5;
 		float ystart = my + mh2 - 35 - buttonHeight*2;
 		
 		float rightBorder = 25;
-		float maxs = Mathf.Max(s1,s2,s3);
-		float startx = mx + mw - yoff - maxs;
 		
 		GUI.color = Color.white;
 		if (GUI.Button(new Rect(mx + mw - rightBorder - 225, ystart, s3*butScale, buttonHeight*butScale), ratenow, MainScript.NoStyle)) {

@@ -8,7 +8,6 @@ public class RopeSegment : MonoBehaviour {
 	}
 	
 	void OnJointBreak (float force) {
-		PlayerScript playerScript = (PlayerScript)FindObjectOfType(typeof(PlayerScript));
 	}
 
 	void Update () {

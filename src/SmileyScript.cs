@@ -32,7 +32,6 @@ public class SmileyScript : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        HookScript hook = GetComponent<HookScript>();
     }
 
     void SetMaterial(Material m)
@@ -58,8 +57,6 @@ public class SmileyScript : MonoBehaviour
     
     bool HasCover()
     {
-        float sphereCastRadius = 0.01f;
-
         Vector3[] dirs = new Vector3[5];
         Vector3[] originOffsets = new Vector3[5];
         originOffsets[0] = Vector3.up;

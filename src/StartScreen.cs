@@ -100,7 +100,6 @@ public class StartScreen : MonoBehaviour {
 			}
 
 
-			float logoScale = 10;
 		}
 		if (mDevMessageFade > 0) {
 			Rect messageRect = new Rect(0, 0, MainScript.GUIWidth(), MainScript.GUIHeight());

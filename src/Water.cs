@@ -61,7 +61,6 @@ public class Water : MonoBehaviour {
 				float ypos = box.min.y * (1 - yterm) + box.max.y * yterm;
 				Vector3 local = new Vector3 (xpos, ypos, 0);
 				Vector3 test = ci.transform.localToWorldMatrix.MultiplyPoint (local);
-				Vector3 test2 = test - new Vector3 (0, 0, 10);
 				RaycastHit hit = new RaycastHit ();
 				test.z -= 10;
 				if (ci.Raycast (new Ray(test,  new Vector3(0,0,1)), out hit, 20)) {

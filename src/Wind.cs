@@ -70,12 +70,10 @@ public class Wind : MonoBehaviour {
 	}
 	
 	void FixedUpdate () {
-		Rigidbody r = mHookScript.rigidbody;
 		
 		UpdateSound();
 		
 		// update wind direction
-		float sharpness = 1.0f;
 		
 		mNextDirectionTTL -= Time.fixedDeltaTime;
 		if (mNextDirectionTTL < 0.0f) {

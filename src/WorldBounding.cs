@@ -10,7 +10,7 @@ public class WorldBounding : MonoBehaviour {
         int[] t = meshFilter.mesh.triangles;
         int len = t.Length;
         int[] newT = new int[len];
-        int half = (int) len/3;
+        int half = len/3;
         int index; int idx0; int idx1; int idx2;
         for (index=0; index<half; index++) {
             idx0 = index*3; idx1 = idx0+1; idx2 = idx0+2;

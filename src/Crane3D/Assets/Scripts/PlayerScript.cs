@@ -839,7 +839,7 @@ public class PlayerScript : MonoBehaviour {
 			
 			sty.font = MainScript.GetFont20();
 			sty.normal.textColor = PlayTimeColor1;
-			float starty = (float)(10 + barheight);
+			float starty = 10 + barheight;
 
 			MainScript.DrawShadowedGUILabel(new Rect(400,starty,190,60), stattext, sty, 0.7f);
 			
@@ -1268,7 +1268,7 @@ public class PlayerScript : MonoBehaviour {
 		}
 		
 		public float GetPerfomance(){
-			return (float)fmapped.Count;
+			return fmapped.Count;
 		}
 	}
 	
@@ -1457,7 +1457,6 @@ public class PlayerScript : MonoBehaviour {
 		var currentbest = mMatchStates[0];
 		for(int i=1; i<mMatchStates.Count; i++){
 			var l = mMatchStates[i];	
-			l.GetPerfomance();
 			if(l.GetPerfomance() > currentbest.GetPerfomance()){
 				currentbest = l;
 			}

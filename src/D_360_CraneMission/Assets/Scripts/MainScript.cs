@@ -591,7 +591,7 @@ public class MainScript : MonoBehaviour
 	
 	public static void SetGUIMatrix()
 	{
-		float scale = (float)Screen.width / GUIWidth();
+		float scale = Screen.width / GUIWidth();
 		Matrix4x4 guiMatrix = Matrix4x4.TRS(new Vector3(0, 0, 0), Quaternion.identity, new Vector3(scale, scale, 1));
 		mOrigGUI = GUI.matrix;
 		GUI.matrix = guiMatrix;
