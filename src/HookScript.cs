@@ -393,6 +393,7 @@ public class HookScript : MonoBehaviour {
 			}
 		}
 		mAllContacts.Clear();
+		mColliderCounts.Clear();
 		return false;
 	}
 	
